@@ -1,9 +1,16 @@
 using System.IO.Compression;
 using System.Reflection;
 using System.CodeDom.Compiler;
+using System.Runtime.CompilerServices;
 
 internal class Module
 {
+    [ModuleInitializer]
+    internal static void Initialize()
+    {
+        RuntimeHelpers.RunClassConstructor(typeof(EmbeddedAssemblyLoader).TypeHandle);
+    }
+
     internal static string DecodeString(string str, int c)
     {
         char[] array2 = str.ToCharArray();
@@ -19,5 +26,13 @@ internal class Module
             num += 2;
         }
         return string.Intern(new string(array3));
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }

@@ -27,6 +27,7 @@ read_int32() {
 	printf 'lump data after the header'
 } > "$dir/map.bsp"
 
+check "MiscUtil.dll beside BspTools.exe (it is served from inside the exe)" "$(ls "$(dirname "$exe")/MiscUtil.dll" 2>/dev/null)" ""
 mono "$exe" "$dir/map.bsp"
 check "exit code" "$?" 0
 out="$dir/map"
