@@ -39,8 +39,7 @@ internal class EmbeddedAssemblyLoader
 				using (BinaryReader binaryReader = new BinaryReader(gZipStream))
 				{
 					int count2 = binaryReader.ReadInt32();
-					byte[] sourceArray = new byte[count2];
-					binaryReader.Read(sourceArray, 0, sourceArray.Length);
+					byte[] sourceArray = binaryReader.ReadBytes(count2);
 					array = sourceArray;
 				}
 			}

@@ -36,5 +36,10 @@ entry=$((8 + 63 * 16))
 check "entry 63 fileofs, filelen, version, fourCC" "$(read_int32 "$out" $entry) $(read_int32 "$out" $((entry + 4))) $(read_int32 "$out" $((entry + 8))) $(read_int32 "$out" $((entry + 12)))" "2063 363 163 0"
 check "mapVersion" "$(read_int32 "$out" 1032)" 7
 check "ident and bytes after the header" "$(head -c 4 "$out")$(tail -c +1037 "$out")" "VBSPlump data after the header"
+# A read-only map converts too; root may write any file, so then another user runs the exe, copied alone.
+cp "$exe" "$dir/BspTools.exe" && cp "$dir/map.bsp" "$dir/ro.bsp" && chmod 444 "$dir/ro.bsp" && chmod 777 "$dir"
+as=""; [ "$(id -u)" = 0 ] && as="runuser -u nobody --"
+$as mono "$dir/BspTools.exe" "$dir/ro.bsp"
+check "read-only map: header version" "$(read_int32 "$dir/ro" 4)" 20
 echo "$passed passed, $failed failed"
 [ "$failed" = 0 ]

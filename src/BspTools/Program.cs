@@ -14,7 +14,7 @@ namespace BspTools
 		private static void Main(string[] args)
 		{
 			EndianBitConverter endianBitConverter = EndianBitConverter.Little;
-			EndianBinaryReader endianBinaryReader = new EndianBinaryReader(endianBitConverter, new FileStream(args[0], FileMode.Open));
+			EndianBinaryReader endianBinaryReader = new EndianBinaryReader(endianBitConverter, new FileStream(args[0], FileMode.Open, FileAccess.Read));
 			bspHeader bspHeader = new bspHeader();
 			bspHeader.ident = "";
 			for (int i = 0; i < 4; i++)
@@ -40,7 +40,7 @@ namespace BspTools
 			bspHeader.mapVersion = endianBinaryReader.ReadInt32();
 			endianBinaryReader.Seek(0, SeekOrigin.Begin);
 			string text5 = args[0].Substring(0, args[0].Length - 4) + Module.DecodeString("", 1704206963);
-			EndianBinaryWriter endianBinaryWriter = new EndianBinaryWriter(endianBitConverter, new FileStream(text5, FileMode.OpenOrCreate));
+			EndianBinaryWriter endianBinaryWriter = new EndianBinaryWriter(endianBitConverter, new FileStream(text5, FileMode.Create));
 			endianBinaryWriter.Write(endianBinaryReader.ReadBytes((int)endianBinaryReader.BaseStream.Length));
 			endianBinaryWriter.Seek(8, SeekOrigin.Begin);
 			for (int k2 = 0; k2 < 64; k2++)
@@ -52,6 +52,8 @@ namespace BspTools
 			}
 			endianBinaryWriter.Seek(4, SeekOrigin.Begin);
 			endianBinaryWriter.Write(20);
+			endianBinaryWriter.Close();
+			endianBinaryReader.Close();
 		}
 	}
 

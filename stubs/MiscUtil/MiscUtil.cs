@@ -73,6 +73,11 @@ namespace MiscUtil.IO
 		{
 			return BaseStream.Seek(offset, origin);
 		}
+
+		public void Close()
+		{
+			BaseStream.Close();
+		}
 	}
 
 	public class EndianBinaryWriter
@@ -100,6 +105,11 @@ namespace MiscUtil.IO
 		public long Seek(int offset, SeekOrigin origin)
 		{
 			return stream.Seek(offset, origin);
+		}
+
+		public void Close()
+		{
+			stream.Close();
 		}
 	}
 }
