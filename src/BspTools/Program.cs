@@ -29,7 +29,7 @@ namespace BspTools
 				bspHeaderLump.version = endianBinaryReader.ReadInt32();
 				bspHeaderLump.fileofs = endianBinaryReader.ReadInt32();
 				bspHeaderLump.filelen = endianBinaryReader.ReadInt32();
-				bspHeaderLump._OMNI_idx = j;
+				bspHeaderLump.index = j;
 				bspHeaderLump.fourCC = "";
 				for (int k = 0; k < 4; k++)
 				{
@@ -74,7 +74,7 @@ namespace BspTools
 			text = text + Module.DecodeString("", 1193612436) + version + Environment.NewLine;
 			foreach (bspHeaderLump bspHeaderLump in lumps)
 			{
-				text = text + Environment.NewLine + Module.DecodeString("", 884975329) + bspHeaderLump._OMNI_idx + Environment.NewLine;
+				text = text + Environment.NewLine + Module.DecodeString("", 884975329) + bspHeaderLump.index + Environment.NewLine;
 				text = text + Module.DecodeString("", 2143338006) + bspHeaderLump.fileofs + Environment.NewLine;
 				text = text + Module.DecodeString("", 1368415571) + bspHeaderLump.filelen + Environment.NewLine;
 				text = text + Module.DecodeString("", 1768354515) + bspHeaderLump.version + Environment.NewLine;
@@ -100,7 +100,7 @@ namespace BspTools
 
 		public string fourCC;
 
-		public int _OMNI_idx;
+		public int index;
 	}
 
 	internal class gamelump
