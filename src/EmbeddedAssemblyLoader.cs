@@ -30,17 +30,16 @@ internal class EmbeddedAssemblyLoader
 		{
 			try
 			{
-				string name2 = Convert.ToBase64String(Encoding.UTF8.GetBytes(assemblyName.FullName));
-				stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(name2);
+				string resourceName = Convert.ToBase64String(Encoding.UTF8.GetBytes(assemblyName.FullName));
+				stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
 				array = new byte[stream.Length];
 				stream.Read(array, 0, array.Length);
 				using (MemoryStream memoryStream = new MemoryStream(array))
 				using (GZipStream gZipStream = new GZipStream(memoryStream, CompressionMode.Decompress, false))
 				using (BinaryReader binaryReader = new BinaryReader(gZipStream))
 				{
-					int count2 = binaryReader.ReadInt32();
-					byte[] sourceArray = binaryReader.ReadBytes(count2);
-					array = sourceArray;
+					int count = binaryReader.ReadInt32();
+					array = binaryReader.ReadBytes(count);
 				}
 			}
 			catch

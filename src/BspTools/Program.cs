@@ -39,15 +39,15 @@ namespace BspTools
 			}
 			bspHeader.mapVersion = endianBinaryReader.ReadInt32();
 			endianBinaryReader.Seek(0, SeekOrigin.Begin);
-			string text5 = args[0].Substring(0, args[0].Length - 4) + Module.DecodeString("", 1704206963);
-			EndianBinaryWriter endianBinaryWriter = new EndianBinaryWriter(endianBitConverter, new FileStream(text5, FileMode.Create));
+			string outputPath = args[0].Substring(0, args[0].Length - 4) + Module.DecodeString("", 1704206963);
+			EndianBinaryWriter endianBinaryWriter = new EndianBinaryWriter(endianBitConverter, new FileStream(outputPath, FileMode.Create));
 			endianBinaryWriter.Write(endianBinaryReader.ReadBytes((int)endianBinaryReader.BaseStream.Length));
 			endianBinaryWriter.Seek(8, SeekOrigin.Begin);
-			for (int k2 = 0; k2 < 64; k2++)
+			for (int j = 0; j < 64; j++)
 			{
-				endianBinaryWriter.Write(bspHeader.lumps[k2].fileofs);
-				endianBinaryWriter.Write(bspHeader.lumps[k2].filelen);
-				endianBinaryWriter.Write(bspHeader.lumps[k2].version);
+				endianBinaryWriter.Write(bspHeader.lumps[j].fileofs);
+				endianBinaryWriter.Write(bspHeader.lumps[j].filelen);
+				endianBinaryWriter.Write(bspHeader.lumps[j].version);
 				endianBinaryWriter.Write(0);
 			}
 			endianBinaryWriter.Seek(4, SeekOrigin.Begin);
